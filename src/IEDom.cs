@@ -33,7 +33,7 @@ namespace Handle2HTML
         public static extern int SendMessageTimeout(IntPtr hwnd, int MSG, int wParam, int lParam, int fuFlags, int uTimeout, ref int lpdwResult);
 
         [DllImport("Oleacc.dll")]
-        public static extern int ObjectFromLresult(int lResult, ref Guid riid, int wParam, ref IHTMLDocument ppvObject);
+        public static extern int ObjectFromLresult(int lResult, ref Guid riid, int wParam, [In, Out] ref IHTMLDocument ppvObject);
 
         [DllImport("User32.dll")]
         public static extern int SetWindowText(IntPtr hwnd, String lpString);
@@ -70,7 +70,7 @@ namespace Handle2HTML
 
                     if (int_Async != 0)
                     {
-                        new IEDOMFromhWndDel(IEDOMFromhWnd);
+                        IEDOMFromhWndDel IEDOMFromhWndDelegate = new IEDOMFromhWndDel(IEDOMFromhWnd);
                         // A nonzero HRESULT is thrown with its number as the message.
                         int_EResult = ObjectFromLresult(int_Async, ref IID_IHTMLDocument, 0, ref IHTMLDoc);
                         if (int_EResult != 0)
@@ -156,9 +156,7 @@ namespace Handle2HTML
                 {
                     System.Windows.Forms.Clipboard.SetDataObject(g_strSub);
                     SendMessage(hWnd,0x302,0,0);
-                    // The counter is left at -1, not 0, so a second call on the same instance
-                    // skips two children before the first paste.
-                    g_int_Count = -1;
+                    g_int_Count = 0;
                     return 0;
                 }
                 g_int_Count++;
