@@ -24,10 +24,10 @@ namespace Handle2HTML.Example
             IntPtr intp_Note = (IntPtr)IEDom.FindWindow("ATH_Note", null);
             IntPtr intp_Envelope = FindWindowEx(intp_Note, IntPtr.Zero, "OE_Envelope", null);
             // the envelope's fields after the account box: To, CC, Subject
-            IntPtr intp_Field = FindWindowEx(intp_Envelope, IntPtr.Zero, "Edit", null);
+            IntPtr intp_Field = FindWindowEx(intp_Envelope, IntPtr.Zero, "RichEdit20W", null);
             foreach (string str_Name in new[] { "To", "CC", "Subject" })
             {
-                intp_Field = FindWindowEx(intp_Envelope, intp_Field, "Edit", null);
+                intp_Field = FindWindowEx(intp_Envelope, intp_Field, "RichEdit20W", null);
                 StringBuilder Text = new StringBuilder(256);
                 SendMessage(intp_Field, 0x000D, Text.Capacity, Text);
                 Console.WriteLine(str_Name + ": " + Text);

@@ -30,10 +30,10 @@ namespace Handle2HTML
         public static extern int RegisterWindowMessage(string lpString);
 
         [DllImport("user32")]
-        public static extern int SendMessageTimeout(IntPtr hwnd, int MSG, int wParam, int lParam, int fuFlags, int uTimeout, ref int lpdwResult);
+        public static extern int SendMessageTimeout(IntPtr hwnd, int MSG, int wParam, int lParam, int fuFlags, int uTimeout, ref IntPtr lpdwResult);
 
         [DllImport("Oleacc.dll")]
-        public static extern int ObjectFromLresult(int lResult, ref Guid riid, int wParam, [In, Out] ref IHTMLDocument ppvObject);
+        public static extern int ObjectFromLresult(IntPtr lResult, ref Guid riid, int wParam, [In, Out] ref IHTMLDocument ppvObject);
 
         [DllImport("User32.dll")]
         public static extern int SetWindowText(IntPtr hwnd, String lpString);
@@ -44,7 +44,7 @@ namespace Handle2HTML
         {
             Guid IID_IHTMLDocument = new Guid("626FC520-A41E-11CF-A731-00A0C9082637");
 
-            int int_Async = 0;
+            IntPtr int_Async = IntPtr.Zero;
             int int_RType;
             int int_EResult;
 
@@ -68,7 +68,7 @@ namespace Handle2HTML
                    // returns null.
                    SendMessageTimeout(hWnd, int_RType, 0, 0, SMTO_ABORTIFHUNG, 1000, ref int_Async);
 
-                    if (int_Async != 0)
+                    if (int_Async != IntPtr.Zero)
                     {
                         IEDOMFromhWndDel IEDOMFromhWndDelegate = new IEDOMFromhWndDel(IEDOMFromhWnd);
                         // A nonzero HRESULT is thrown with its number as the message.
@@ -97,7 +97,7 @@ namespace Handle2HTML
         private bool IsIEServerWindow(IntPtr hWnd)
         {   // check class name to see if it's the "Internet Explorer_Server" window
             StringBuilder ClassName = new StringBuilder(100);
-            GetClassName(hWnd, ClassName, ClassName.MaxCapacity);
+            GetClassName(hWnd, ClassName, ClassName.Capacity);
             return (ClassName.ToString() == "Internet Explorer_Server");
         }
 
@@ -133,10 +133,10 @@ namespace Handle2HTML
         public int EnumChildP(IntPtr hWnd, ref IntPtr lParam)
         {
             StringBuilder ClassName = new StringBuilder(100);
-            GetClassName(hWnd, ClassName, ClassName.MaxCapacity);
-            // Only children whose class is not RichEdit20W advance the counter. The first such
-            // child is skipped, and the next three get To, CC and Subject, in enumeration order.
-            if (ClassName.ToString() != "RichEdit20W")
+            GetClassName(hWnd, ClassName, ClassName.Capacity);
+            // Only RichEdit20W children advance the counter. The first such child is skipped,
+            // and the next three get To, CC and Subject, in enumeration order.
+            if (ClassName.ToString() == "RichEdit20W")
             {
                 if (g_int_Count == 1)
                 {

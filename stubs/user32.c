@@ -103,12 +103,14 @@ long SendMessage(intptr_t hWnd, unsigned Msg, int wParam, intptr_t lParam)
     if (!w)
         return 0;
     if (Msg == WM_COMMAND && wParam == 40465 && !strcmp(w->cls, "Outlook Express Browser Class"))
-    {   // a new message: its envelope, one RichEdit20W and the account, To, CC and Subject fields, then its body
+    {   // a new message: its envelope, with the account, To, CC and Subject fields each after its label, then its body
         intptr_t note = create(0, "ATH_Note");
         intptr_t envelope = create(note, "OE_Envelope");
-        create(envelope, "RichEdit20W");
         for (int i = 0; i < 4; i++)
-            create(envelope, "Edit");
+        {
+            create(envelope, "Static");
+            create(envelope, "RichEdit20W");
+        }
         create(create(create(note, "ME_DocHost"), "##MimeEdit_Server"), "Internet Explorer_Server");
     }
     if (Msg == WM_PASTE)
@@ -118,7 +120,7 @@ long SendMessage(intptr_t hWnd, unsigned Msg, int wParam, intptr_t lParam)
     return 0;
 }
 
-int SendMessageTimeout(intptr_t hWnd, int Msg, int wParam, int lParam, int fuFlags, int uTimeout, int *lpdwResult)
+int SendMessageTimeout(intptr_t hWnd, int Msg, int wParam, int lParam, int fuFlags, int uTimeout, intptr_t *lpdwResult)
 {
     Window *w = window(hWnd);
     // only a browser window answers WM_HTML_GETOBJECT, with its own handle naming its document
@@ -151,7 +153,7 @@ static int Release(Document *document)
 
 static void *DocumentVtbl[] = { (void *)QueryInterface, (void *)AddRef, (void *)Release };
 
-int ObjectFromLresult(int lResult, const unsigned char *riid, int wParam, void **ppvObject)
+int ObjectFromLresult(intptr_t lResult, const unsigned char *riid, int wParam, void **ppvObject)
 {
     Window *w = window(lResult);
     if (!w || strcmp(w->cls, "Internet Explorer_Server"))

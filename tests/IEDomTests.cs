@@ -31,11 +31,11 @@ namespace Handle2HTML.Tests
         static string[] Fields()
         {
             IntPtr intp_Envelope = Envelope();
-            IntPtr intp_Field = FindWindowEx(intp_Envelope, IntPtr.Zero, "Edit", null);
+            IntPtr intp_Field = FindWindowEx(intp_Envelope, IntPtr.Zero, "RichEdit20W", null);
             string[] Texts = new string[3];
             for (int i = 0; i < 3; i++)
             {
-                intp_Field = FindWindowEx(intp_Envelope, intp_Field, "Edit", null);
+                intp_Field = FindWindowEx(intp_Envelope, intp_Field, "RichEdit20W", null);
                 StringBuilder Text = new StringBuilder(256);
                 SendMessage(intp_Field, 0x000D, Text.Capacity, Text);
                 Texts[i] = Text.ToString();
