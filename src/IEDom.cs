@@ -70,7 +70,6 @@ namespace Handle2HTML
 
                     if (int_Async != IntPtr.Zero)
                     {
-                        IEDOMFromhWndDel IEDOMFromhWndDelegate = new IEDOMFromhWndDel(IEDOMFromhWnd);
                         // A nonzero HRESULT is thrown with its number as the message.
                         int_EResult = ObjectFromLresult(int_Async, ref IID_IHTMLDocument, 0, ref IHTMLDoc);
                         if (int_EResult != 0)
@@ -104,7 +103,7 @@ namespace Handle2HTML
         public IntPtr GetHandle()
         {
             IntPtr intp_HWND = (IntPtr)FindWindow("Outlook Express Browser Class", null);
-            Int32 int_ReturnValue = SendMessage(intp_HWND,0x111,40465,330134);
+            SendMessage(intp_HWND,0x111,40465,330134);
 
             // FindWindow takes the first matching top-level window, so only one compose window is
             // ever used.
